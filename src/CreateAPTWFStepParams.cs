@@ -289,6 +289,7 @@ namespace Zensaro.WorkflowFramework
                 }
                 string message = string.Format(IxmelorResource.LogFormat, System.Reflection.MethodBase.GetCurrentMethod().Name, e.Message, e.Source, e.StackTrace);
                 m_Logger.Write(message, Zensaro.Core.Common.Category.Error, Zensaro.Core.Common.Severity.Fatal);
+                m_workflowParams.ErrorMsg = e.Message;
                 return false;
             }
         }
