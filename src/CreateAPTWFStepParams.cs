@@ -92,44 +92,49 @@ namespace Zensaro.WorkflowFramework
             }
             // saves the path for the analysis configuration file until the analysis configuration file is written 
             m_workflowParams.AnalysisConfigurationFile = Path.Combine(m_workflowParams.LibraryPath, Path.GetFileName(job.JobParams));
-            
-            parameterContents.analParams = m_workflowParams;
-
-            // The log file is only defaulted for APTJOB jobs and never overrides an explicit
-            // "log-file"; WorkflowParams must contain "LogFile" or the indexer throws.
-            if (("APTJOB" == job.JobType) && (!parameterContents.analParams.AptAnalysisParams.ContainsKey("log-file")))
+            try
             {
-                parameterContents.analParams.AptAnalysisParams.Add("log-file", m_workflowParams.WorkflowParams["LogFile"]);
-            }
-            parameterContents.paramList = m_paramContents;
+                parameterContents.analParams = m_workflowParams;
 
-            // initialize the parameter lists
-            if (!parameterContents.InitializeParameterContents())
-            {
-                return false;
-            }
-            // The meta-data-info and zensaro-info entries must be read and removed before the
-            // application parameters are added, since m_addZensaroParams is used at line 111.
-            CheckMetaDataParams();
+                // The log file is only defaulted for APTJOB jobs and never overrides an explicit
+                // "log-file"; WorkflowParams must contain "LogFile" or the indexer throws.
+                if (("APTJOB" == job.JobType) && (!parameterContents.analParams.AptAnalysisParams.ContainsKey("log-file")))
+                {
+                    parameterContents.analParams.AptAnalysisParams.Add("log-file", m_workflowParams.WorkflowParams["LogFile"]);
+                }
+                parameterContents.paramList = m_paramContents;
 
-            parameterContents.AddApplicationParametersToList(m_workflowParams.AptAnalysisParams, m_addZensaroParams);
-            if (!string.IsNullOrEmpty(m_workflowParams.SourceFilesDataSource))
-            {
-                parameterContents.AddSourceFiles(m_workflowParams.DataSource[m_workflowParams.SourceFilesDataSource], "cels");
-            }
-            if (!string.IsNullOrEmpty(m_workflowParams.ResultsFilesDataSource))
-            {
-                parameterContents.AddResultsFiles(m_workflowParams.DataSource[m_workflowParams.ResultsFilesDataSource], "result-files");
-            }
+                // initialize the parameter lists
+                if (!parameterContents.InitializeParameterContents())
+                {
+                    return false;
+                }
+                // The meta-data-info and zensaro-info entries must be read and removed before the
+                // application parameters are added, since m_addZensaroParams is used just below.
+                CheckMetaDataParams();
 
-            if (!ProcessCategories())
-            {
-                return false;
-            }
-            // reset the analysis configuration file name to the one specified in the workflow
-            m_workflowParams.AnalysisConfigurationFile = analysisConfigurationFile;
+                parameterContents.AddApplicationParametersToList(m_workflowParams.AptAnalysisParams, m_addZensaroParams);
+                if (!string.IsNullOrEmpty(m_workflowParams.SourceFilesDataSource))
+                {
+                    parameterContents.AddSourceFiles(m_workflowParams.DataSource[m_workflowParams.SourceFilesDataSource], "cels");
+                }
+                if (!string.IsNullOrEmpty(m_workflowParams.ResultsFilesDataSource))
+                {
+                    parameterContents.AddResultsFiles(m_workflowParams.DataSource[m_workflowParams.ResultsFilesDataSource], "result-files");
+                }
 
-            return true;
+                if (!ProcessCategories())
+                {
+                    return false;
+                }
+                return true;
+            }
+            finally
+            {
+                // reset the analysis configuration file name to the one specified in the workflow,
+                // also when the build fails
+                m_workflowParams.AnalysisConfigurationFile = analysisConfigurationFile;
+            }
         }
 
         private bool ProcessCategories()
@@ -299,10 +304,16 @@ namespace Zensaro.WorkflowFramework
         /// </summary>
         public void WriteJobFile()
         {
-            m_writer.WriteHeaderSections("Analysis", m_workflowParams.ExecutableName, true);
-            WriteParameters();
-           
-            m_writer.CloseWFStepFile();
+            try
+            {
+                m_writer.WriteHeaderSections("Analysis", m_workflowParams.ExecutableName, true);
+                WriteParameters();
+            }
+            finally
+            {
+                // the file is closed also when a record can't be written
+                m_writer.CloseWFStepFile();
+            }
         }
 
         private void WriteParameterCalvinFormat(ParameterContents pc)

@@ -49,11 +49,10 @@ namespace Zensaro.WorkflowFramework
         }
 
         /// <summary>
-        /// ends every element still open and closes the file
+        /// ends every element still open and closes the file; after a failed write it only closes
         /// </summary>
         public void CloseWFStepFile()
         {
-            m_writer.WriteEndDocument();
             m_writer.Close();
         }
     }

@@ -84,8 +84,10 @@ namespace Zensaro.WorkflowFramework.Tests
         [InlineData("[VERIFYFILEEXISTS]", "/no/such.cdf", "Analysis file '/no/such.cdf' not found.")]
         public void CategoryThatFailsSetsErrorMsg(string category, string value, string message)
         {
+            m_params.AnalysisConfigurationFile = "given.xml";
             Assert.Null(Build("<Parameter name='p' category='" + category + "' currentValue='" + value + "'/>"));
             Assert.Equal(message, m_params.ErrorMsg);
+            Assert.Equal("given.xml", m_params.AnalysisConfigurationFile);
         }
 
         [Fact]
@@ -110,6 +112,12 @@ namespace Zensaro.WorkflowFramework.Tests
 
             Assert.False(new CreateAPTWFStepParams().CreateWFStepFile(new JobItem { JobParams = "config.xml" }, m_params, "/no/folder/out.xml"));
             Assert.Contains("/no/folder/out.xml", m_params.ErrorMsg);
+
+            // a record that can't be written still closes the file
+            m_params.MetaData["note"] = "page\fbreak";
+            Assert.Null(Build(""));
+            Assert.Contains("0x0C", m_params.ErrorMsg);
+            File.Open(Path.Combine(m_folder, "out.xml"), FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
         }
     }
 }
