@@ -139,7 +139,7 @@ namespace Zensaro.WorkflowFramework
 
         private bool ProcessCategories()
         {
-            ParameterContents parameterContents = new ParameterContents(); ;
+            ParameterContents parameterContents = new ParameterContents();
             string value = string.Empty;
             foreach (KeyValuePair<string, string> kvp in m_paramContents.Keys)
             {
