@@ -118,8 +118,7 @@ namespace Zensaro.WorkflowFramework
             }
 
             // all columns must have the same number of files
-            KeyValuePair<string, IList<string>> kvp1 = columns[0];
-            int count = kvp1.Value.Count;
+            int count = columns[0].Value.Count;
             for (int i = 1; i < columns.Count; i++)
             {
                 if (columns[i].Value.Count != count)
